@@ -40,7 +40,7 @@ namespace Talrenia.Attachments.Common.Helpers
         }
 
         /// <summary>
-        /// Uploads attachement and creates database record. This operation is performed using the database execution strategy. 
+        /// Uploads attachement and creates database record. The database record is created using the database execution strategy, so a retry does not upload the file again.
         /// </summary>
         /// <param name="RecordID">ID of the parent record</param>
         /// <param name="TableName">name of the table containing the parent record</param>
@@ -53,8 +53,8 @@ namespace Talrenia.Attachments.Common.Helpers
             ArgumentNullException.ThrowIfNull(file, nameof(file));
             ArgumentNullException.ThrowIfNull(FileName, nameof(FileName));
             string Subdirectory = GetAttachmentSubdirectory(TableName, RecordID);
+            var uploadResult = await attachments.UploadAsync(file, FileName, Subdirectory);
             return await ((IDbContext)db).Database.CreateExecutionStrategy().ExecuteAsync(async () => {
-                var uploadResult = await attachments.UploadAsync(file, FileName, Subdirectory);
                 var a = db.Attachment.AsQueryable().Where(a => a.IDAttachment.Equals(uploadResult.IDAttachment)).First();
                 a.FileType = ContentType;
                 await ((IDbContext)db).SaveChangesAsync();

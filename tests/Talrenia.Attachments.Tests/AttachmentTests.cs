@@ -1,6 +1,8 @@
 using System.IO.Compression;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
+using Microsoft.EntityFrameworkCore.Storage;
 using Microsoft.Extensions.DependencyInjection;
 using Talrenia.Attachments.Common.Helpers;
 using Talrenia.Attachments.Common.ViewModels;
@@ -18,6 +20,21 @@ namespace Talrenia.Attachments.Tests
         public override bool CanHandle(IAttachment<int> attachment) => attachment.Directory?.StartsWith("Legacy") == true;
     }
 
+    /// <summary>A retrying execution strategy that takes a <see cref="TimeoutException"/> as transient.</summary>
+    public class RetryOnTimeout(ExecutionStrategyDependencies dependencies) : ExecutionStrategy(dependencies, 1, TimeSpan.Zero)
+    {
+        protected override bool ShouldRetryOn(Exception exception) => exception is TimeoutException;
+    }
+
+    /// <summary>Fails the save with the given number once, as a transient database failure.</summary>
+    public class FailingSave : SaveChangesInterceptor
+    {
+        public int FailAt;
+        int saves;
+        public override ValueTask<InterceptionResult<int>> SavingChangesAsync(DbContextEventData eventData, InterceptionResult<int> result, CancellationToken cancellationToken = default) =>
+            ++saves == FailAt ? throw new TimeoutException() : base.SavingChangesAsync(eventData, result, cancellationToken);
+    }
+
     public class AttachmentTests : IDisposable
     {
         static readonly byte[] Data = [1, 2, 3, 4, 5];
@@ -27,12 +44,13 @@ namespace Talrenia.Attachments.Tests
         readonly ExampleAttachmentLogic logic;
         readonly IAttachments<int> handler;
         readonly IAttachmentDispatcher<int> dispatcher;
+        readonly FailingSave failingSave = new();
 
         public AttachmentTests() {
             connection.Open();
             services = new ServiceCollection()
                 .AddScoped<IAttachments<int>>(sp => new LegacyAttachments(sp.GetRequiredService<ExampleDbContext>()))
-                .AddExampleAttachments(o => o.UseSqlite(connection))
+                .AddExampleAttachments(o => o.UseSqlite(connection, s => s.ExecutionStrategy(d => new RetryOnTimeout(d))).AddInterceptors(failingSave))
                 .BuildServiceProvider();
             var scope = services.CreateScope().ServiceProvider;
             db = scope.GetRequiredService<ExampleDbContext>();
@@ -51,6 +69,7 @@ namespace Talrenia.Attachments.Tests
 
         [Fact]
         public async Task UploadAttachment_StoresFileUnderRecordAndLinksIt() {
+            failingSave.FailAt = 2; // the first save after the upload fails once and the execution strategy retries
             var id = await Attach(7);
             db.ChangeTracker.Clear();
             var row = db.Attachments.Single();
