@@ -3,15 +3,15 @@ namespace Talrenia.Attachments.Common.Helpers
     public enum DeleteResult
     {
         /// <summary>
-        /// El Attachment se eliminó completamente.
+        /// The attachment was deleted completely.
         /// </summary>
         Deleted,
         /// <summary>
-        /// El Attachment no existe.
+        /// The attachment does not exist.
         /// </summary>
         NotFound,
         /// <summary>
-        /// El Attachment se desvinculó del registro al que pertenecía (BaseRow=null), pero no se eliminó fisicamente.
+        /// The attachment was unlinked from the record it belonged to, but its file was not deleted.
         /// </summary>
         UnLinked,
     }

@@ -5,35 +5,35 @@ using System.Threading.Tasks;
 namespace Talrenia.Attachments.Common.Helpers
 {
     /// <summary>
-    /// Abstracción de un blob en la nube / file storage.
+    /// Abstraction of a cloud blob / file storage.
     /// </summary>
     /// <remarks>
-    /// Esta abstracción es intencionalmente de más bajo nivel:
-    /// no sabe de Attachments, EntityName, BaseRow, etc.
-    /// Solo trabaja con bytes + paths.
+    /// This abstraction is intentionally lower level:
+    /// it knows nothing of Attachments, EntityName, BaseRow, etc.
+    /// It only works with bytes + paths.
     /// </remarks>
     public interface IAttachmentBlobStore
     {
         /// <summary>
-        /// Descarga el contenido del blob hacia un stream.
+        /// Downloads the content of the blob to a stream.
         /// </summary>
         Task<Stream> DownloadByPathAsync(string path, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// Sube / sobreescribe un blob.
+        /// Uploads / overwrites a blob.
         /// </summary>
-        /// <param name="path">Ruta destino.</param>
-        /// <param name="stream">Fuente del contenido.</param>
-        /// <param name="overwrite">Si false y ya existe, lanzar excepción (depende de la implementación).</param>
+        /// <param name="path">Destination path.</param>
+        /// <param name="stream">Source of the content.</param>
+        /// <param name="overwrite">If false and the blob already exists, throw an exception (depends on the implementation).</param>
         Task UploadByPathAsync(string path, Stream stream, bool overwrite = true, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// Verifica si existe un blob en path.
+        /// Checks whether a blob exists at path.
         /// </summary>
         Task<bool> ExistsByPathAsync(string path, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// Elimina todos los blobs que empiecen con un prefijo dado.
+        /// Deletes all blobs that start with the given prefix.
         /// </summary>
         Task DeleteByPrefixAsync(string prefix, CancellationToken cancellationToken = default);
     }

@@ -9,9 +9,9 @@ using Talrenia.Common.Models;
 namespace Talrenia.Attachments.Common.Helpers
 {
     /// <summary>
-    /// Lógica base: registro IAttachment ↔ blob físico.
-    /// IAttachments no debe ser utilizado directamente. este sesvicio tiene las rutinas base para utilizar los multiplas
-    /// implementaciones
+    /// Base logic: IAttachment record ↔ physical blob.
+    /// IAttachments should not be used directly. This service holds the base routines for using the multiple
+    /// implementations
     /// </summary>
     public interface IAttachments<TKey>
     where TKey : struct, IEquatable<TKey>
