@@ -126,13 +126,13 @@ namespace Talrenia.Attachments.Common.Helpers
                     if (data is null) {
                         using var ms = new MemoryStream();
                         await stream.CopyToAsync(ms, cancellationToken);
-                        data = (ms.ToArray());
+                        data = ms.ToArray();
                     }
                     data = p.Convert(data);
                     FileName = p.NewFileName;
                 }
             }
-            return (data is null) ? (stream, FileName) : ((Stream) new MemoryStream(data), FileName);
+            return (data is null) ? (stream, FileName) : (new MemoryStream(data), FileName);
         }
 
         public virtual async Task<byte[]> UnavailableImageAsync() => await File.ReadAllBytesAsync(UnavailableImagePath);
