@@ -84,13 +84,13 @@ namespace Talrenia.Attachments.Common.Helpers
             var a = await this.db.Attachment.FindAsync(idAttachment);
             if (a is null) return DeleteResult.NotFound;
 
-            var ls = db.AttachmentLink.AsQueryable().Where(a => a.AttachmentID.Equals(idAttachment)).ToList();
-            var removeLinks = ls.Where(a => a.TableName == TableName && a.RecordID.Equals(RecordID)).ToList();
+            var links = db.AttachmentLink.AsQueryable().Where(l => l.AttachmentID.Equals(idAttachment)).ToList();
+            var removeLinks = links.Where(l => l.TableName == TableName && l.RecordID.Equals(RecordID)).ToList();
             db.AttachmentLink.RemoveRange(removeLinks);
             await ((IDbContext)db).SaveChangesAsync();
-            ls.RemoveAll(removeLinks.Contains);
+            links.RemoveAll(removeLinks.Contains);
 
-            if (ls.Count == 0) {
+            if (links.Count == 0) {
                 await attachments.DeleteAsync(a.IDAttachment);
                 await ((IDbContext)db).SaveChangesAsync();
                 return DeleteResult.Deleted;
