@@ -12,7 +12,7 @@ namespace Talrenia.Attachments.Common.Helpers
         public string UnavailableImagePath { get; set; }
     }
 
-    /// <summary>An base class for all attachment handlers.</summary>
+    /// <summary>A base class for all attachment handlers.</summary>
     public abstract class AbstractAttachments<TKey> : IAttachments<TKey> where TKey : struct, IEquatable<TKey>
     {
         /// <summary>The file preprocessors to be applied (by default during <see cref="UploadAsync(Stream,string,string,UploadOptions, CancellationToken)" />.</summary>

@@ -40,7 +40,7 @@ namespace Talrenia.Attachments.Common.Helpers
         }
 
         /// <summary>
-        /// Uploads attachement and creates database record. The database record is created using the database execution strategy, so a retry does not upload the file again.
+        /// Uploads attachment and creates database record. The database record is created using the database execution strategy, so a retry does not upload the file again.
         /// </summary>
         /// <param name="RecordID">ID of the parent record</param>
         /// <param name="TableName">name of the table containing the parent record</param>
